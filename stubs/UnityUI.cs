@@ -1,5 +1,6 @@
-// Stand-in for Unity's UI (UnityEngine.Events, UnityEngine.UI), TextMeshPro (TMPro) and the Input
-// System (UnityEngine.InputSystem): not those packages, only the members that src/ and the start call.
+// Stand-in for Unity's scenes (UnityEngine.SceneManagement) and UI (UnityEngine.Events,
+// UnityEngine.UI), TextMeshPro (TMPro) and the Input System (UnityEngine.InputSystem): not those
+// packages, only the members that src/ and the start call.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -125,5 +126,23 @@ namespace UnityEngine.InputSystem
                 return this;
             }
         }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public int buildIndex { get; internal set; }
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        /// <summary>The load happens at the end of the frame.</summary>
+        public static void LoadScene(int sceneBuildIndex) => Engine.pendingScene = sceneBuildIndex;
+        internal static void Raise(int index) => sceneLoaded?.Invoke(new Scene { buildIndex = index }, LoadSceneMode.Single);
     }
 }
