@@ -21,6 +21,15 @@ public abstract class GameTest
 
     protected static T Find<T>(string name = null) where T : Component =>
         Object.FindObjectsOfType<T>().First(c => name == null || c.gameObject.name == name);
+
+    protected static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
+
+    protected void Play(params string[] lines)
+    {
+        foreach (string line in lines) host.Do(line);
+    }
+
+    protected void EnterFarm() => Play("wait 0.1", "type farm", "click Create", "wait 0.2");
 }
 
 public class MenuTests : GameTest
@@ -41,9 +50,7 @@ public class MenuTests : GameTest
         host = new Host();
         Assert.Equal(0.7f, Find<Slider>("Music").value);
         Assert.Equal(0.3f, Find<Slider>("Effects").value);
-        host.Do("wait 0.1");
-        host.Do("click Create");
-        host.Do("wait 0.1");
+        EnterFarm();
         Assert.Equal(0.7f, Find<GameMusic>().GetComponent<AudioSource>().volume);
     }
 
