@@ -29,6 +29,10 @@ public abstract class GameTest
         foreach (string line in lines) host.Do(line);
     }
 
+    protected static GameObject[] Named(string name) => Engine.Objects.Where(g => g.name == name).ToArray();
+
+    protected static PlayerController Own() => All<PlayerController>().Single(p => p.GetComponent<Photon.Pun.PhotonView>().IsMine);
+
     protected void EnterFarm() => Play("wait 0.1", "type farm", "click Create", "wait 0.2");
 }
 
