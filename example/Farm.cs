@@ -77,7 +77,7 @@ public static class Farm
         pm.seeded = new AudioClip("Seeded");
         pm.harvested = new AudioClip("Harvested");
         pm.gm = gm;
-        for (int i = 0; i < 3; i++) Plot(plots.transform, i);
+        for (int i = 0; i < 4; i++) Plot(plots.transform, i);
 
         var pickups = Make("Pickups");
         pm.pm = pickups.AddComponent<PickupManager>();
