@@ -28,7 +28,7 @@ public class Shotgun : Pickupable, IPickupable
             float rayAngle = stepAngle;
             for (int i = 0; i < bullets; i++)
             {
-                rotation = barrel.transform.localEulerAngles;
+                rotation = barrelNormalEulers;
                 rotation.y += rayAngle;
 
                 barrel.transform.localRotation = Quaternion.Euler(rotation);

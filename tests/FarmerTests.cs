@@ -75,8 +75,8 @@ public class FarmerTests : GameTest
         Play("press space");
         Assert.Empty(Named("MuzzleFlash(Clone)"));
 
-        Play("hold leftStick 0.3 0 1", "press e", "other Farmer 0 13", "other Farmer 0 -5", "press space");
-        Assert.Equal(13, Assert.Single(Named("Ragdoll(Clone)")).transform.position.z);
+        Play("hold leftStick 0.3 0 1", "press e", "other Farmer 0 13", "other Farmer 2 14", "other Farmer 0 -5", "press space");
+        Assert.Equal(new[] { 13f, 14f }, Named("Ragdoll(Clone)").Select(r => r.transform.position.z));
         Assert.Equal(new[] { "Pickup", "Shot" }, Find<Shotgun>().audioSrc.played);
         Assert.Single(Named("MuzzleFlash(Clone)"));
         Play("wait 1.1");
