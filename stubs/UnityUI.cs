@@ -64,7 +64,7 @@ namespace TMPro
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     /// <summary>The controls as the host sets them, by path. Not part of the Input System's API.</summary>
     public static class Controls
@@ -136,7 +136,7 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get; internal set; }
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
