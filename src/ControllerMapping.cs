@@ -31,5 +31,12 @@ public class ControllerMapping
             PickUpAndDrop.Enable();
             InteractAndShoot.Enable();
         }
+
+        public void Disable()
+        {
+            Movement.Disable();
+            PickUpAndDrop.Disable();
+            InteractAndShoot.Disable();
+        }
     }
 }

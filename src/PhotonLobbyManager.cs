@@ -41,7 +41,7 @@ public class PhotonLobbyManager : MonoBehaviourPunCallbacks
         joinButton.interactable = false;
 
         // Returning from a game leaves the connection open, so the buttons are not re-enabled
-        // here; OnConnectedToMaster does not fire again.
+        // here; OnConnectedToMaster fires again once leaving the room brings us back to the master.
         if (!PhotonNetwork.IsConnected)            //if were not connected to a netwrok already:
         {
             PhotonNetwork.ConnectUsingSettings();  //telling photon to "connect using settings" that we assigned in the settings tab

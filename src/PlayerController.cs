@@ -47,6 +47,13 @@ public class PlayerController : MonoBehaviour, IDamageable
         
     }
 
+    private void OnDestroy()
+    {
+        // Releases the local farmer's input, so farmers knocked out and respawned leave none enabled.
+        if (controllerMapping != null)
+            controllerMapping.Farmer.Disable();
+    }
+
     // Start is called before the first frame update
     void Start()
     {
@@ -266,7 +273,7 @@ public class PlayerController : MonoBehaviour, IDamageable
     {
         if(carriedItem != null)
         {
-            carriedItem.Interact(isMine);
+            carriedItem.Interact(pv.IsMine);
         }
     }
 

@@ -98,6 +98,7 @@ namespace UnityEngine.InputSystem
         }
 
         public void Enable() => enabled = true;
+        public void Disable() => enabled = false;
 
         /// <summary>The binding actuated most wins.</summary>
         public TValue ReadValue<TValue>() where TValue : struct

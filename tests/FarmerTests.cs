@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Photon.Pun;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -81,6 +82,14 @@ public class FarmerTests : GameTest
         Assert.Single(Named("MuzzleFlash(Clone)"));
         Play("wait 1.1");
         Assert.Empty(Named("MuzzleFlash(Clone)"));
+
+        // Another player's shot comes as their RPC; only their client deals its damage.
+        Play("press e", "other Farmer 10 0", "other Farmer 10 20");
+        var view = All<PlayerController>().Single(p => p.transform.position.ToString() == "(10.00, 0.00, 0.00)").GetComponent<PhotonView>();
+        view.RPC("RPC_PickUp", RpcTarget.All, PickupManager.instance.GetIndexOfPickupable(Find<Shotgun>().gameObject));
+        view.RPC("RPC_Interact", RpcTarget.All, true);
+        Assert.Equal(2, Named("Ragdoll(Clone)").Length);
+        Assert.Equal("Shot", Find<Shotgun>().audioSrc.played.Last());
     }
 
     [Fact]
