@@ -64,9 +64,9 @@ public class GameLoopManager : MonoBehaviour
         pv.RPC("RPC_NewGameLoop", RpcTarget.AllBuffered, randomRoundTime, randomPotatoAmount, randomCarrotAmount, randomBeetAmount);
     }
 
-    public void SellCrops(int carrots, int beets, int sweepotatoes)
+    public void SellCrops(int carrots, int beets, int sweetpotatoes)
     {
-        pv.RPC("RPC_SellCrops", RpcTarget.AllBuffered, carrots, beets, sweepotatoes);
+        pv.RPC("RPC_SellCrops", RpcTarget.AllBuffered, carrots, beets, sweetpotatoes);
     }
 
     #region PunRPCs
@@ -75,15 +75,15 @@ public class GameLoopManager : MonoBehaviour
     /// Runs on every client, so each one subtracts the sale and spawns the sold items locally.
     /// </summary>
     [PunRPC]
-    void RPC_SellCrops(int carrots, int beets, int sweepotatoes)
+    void RPC_SellCrops(int carrots, int beets, int sweetpotatoes)
     {
         carrotAmount -= carrots;
         beetAmount -= beets;
-        potatoAmount -= sweepotatoes;
+        potatoAmount -= sweetpotatoes;
 
         if(SoldItemSpawner.instance != null)
         {
-            SoldItemSpawner.instance.SpawnSoldItems(carrots, beets, sweepotatoes);
+            SoldItemSpawner.instance.SpawnSoldItems(carrots, beets, sweetpotatoes);
         }
 
         CompletedCheck();
