@@ -31,7 +31,7 @@ public class MainMenu : MonoBehaviour
      public void MusicSlider(float value)
     {
        // Rounds to one decimal so the label shows values like 0.7 and the saved value matches it.
-       float roundvalue =  (float) System.Convert.ToDouble(System.Math.Round(value, 1));
+       float roundvalue =  (float)System.Math.Round(value, 1);
         musicValue.text = roundvalue.ToString();
         PlayerPrefs.SetFloat("musicvolume", roundvalue);
         themeSong.volume = PlayerPrefs.GetFloat("musicvolume", 0.5f);
@@ -39,7 +39,7 @@ public class MainMenu : MonoBehaviour
 
     public void EffectSlider(float value)
     {
-        float roundvalue = (float)System.Convert.ToDouble(System.Math.Round(value, 1));
+        float roundvalue = (float)System.Math.Round(value, 1);
         effectValue.text = roundvalue.ToString();
         PlayerPrefs.SetFloat("effectvolume", roundvalue);
         // Effect volume goes through AudioListener.volume, which scales every source, music

@@ -174,7 +174,7 @@ public class PlayerController : MonoBehaviour, IDamageable
         {
             if(moveDirection.z != 0)
             {
-                float direction = moveDirection.z < 0 ? (float)-1 : 1;
+                float direction = moveDirection.z < 0 ? -1f : 1;
                 transform.Rotate(Vector3.up, moveDirection.x * direction * Time.deltaTime * 180f);
             }
             moveDirection = transform.forward * moveDirection.z;
