@@ -36,7 +36,7 @@ public class PhotonRoom : MonoBehaviourPunCallbacks, IInRoomCallbacks
         DontDestroyOnLoad(this.gameObject); //This gameobject remains active in between scenes
     }
 
-    #region PhotoBehaviourPunCallbacks Callbacks
+    #region MonoBehaviourPunCallbacks Callbacks
     public override void OnEnable()
     {
         //called when script is enabled
