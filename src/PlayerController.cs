@@ -147,9 +147,7 @@ public class PlayerController : MonoBehaviour, IDamageable
     private Vector3 ReadControls()
     {
         Vector2 inputVectorScreenCoord = controllerMapping.Farmer.Movement.ReadValue<Vector2>();
-        Vector3 inputVector = new Vector3(inputVectorScreenCoord.x, 0, inputVectorScreenCoord.y);
-
-        return inputVector;
+        return new Vector3(inputVectorScreenCoord.x, 0, inputVectorScreenCoord.y);
     }
 
 

@@ -22,13 +22,12 @@ public class Shotgun : Pickupable, IPickupable
         // clients play the sound and flash.
         if (isMine)
         {
-            Vector3 rotation = barrel.transform.localEulerAngles;
             // Spreads the rays across the angle; with 30 and 3 the step is 10 degrees.
             float stepAngle = -angle / bullets;
             float rayAngle = stepAngle;
             for (int i = 0; i < bullets; i++)
             {
-                rotation = barrelNormalEulers;
+                Vector3 rotation = barrelNormalEulers;
                 rotation.y += rayAngle;
 
                 barrel.transform.localRotation = Quaternion.Euler(rotation);
